@@ -17,8 +17,8 @@ public class Environment : ScriptableObject
 	public Color plateTextOutlineColor;
 
 	[Header("Chunks")]
-	public WorldChunk[] baseChunks;
-	public WorldChunk[] crossChunks;
+	public RoadPiece[] baseChunks;
+	public RoadPiece[] crossChunks;
 	public IllegalParkingSpot[] specificIllegalObjects;
 
 

@@ -139,11 +139,11 @@ public class Garage : MenuScreen
                 }
                 else if (car.rarity == CarRarity.Epic)
                 {
-                    rareCars.Add(car);
+                    epicCars.Add(car);
                 }
                 else if (car.rarity == CarRarity.Legendary)
                 {
-                    rareCars.Add(car);
+                    legendaryCars.Add(car);
                 }
             }
             else

@@ -8,6 +8,7 @@ using UnityEngine;
 /// </summary>
 public class Var
 {
+    public enum VideoAdsTypes { Revive = 12, ExtraParkings = 13 }
     /// <summary>
     /// True if the player has done the tutorial
     /// </summary>
@@ -45,7 +46,7 @@ public class Var
     /// <summary>
     /// True - the player never turned off ads
     /// </summary>
-    public static bool adsEnabled;
+    public static bool adsEnabled = true;
     /// <summary>
     /// The vehicles that the player can use
     /// </summary>
@@ -305,7 +306,7 @@ public class Var
         // reset the random seed to the time now 
         try
         {
-            UnityEngine.Random.InitState(Environment.TickCount);
+            UnityEngine.Random.InitState(System.Environment.TickCount);
         }
         catch
         {

@@ -1,0 +1,1 @@
+public enum FadeGoal { Game, Black }

@@ -1,0 +1,1 @@
+public enum ParkDirection { Left, Right }

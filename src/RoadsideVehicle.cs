@@ -1,0 +1,6 @@
+/// <summary>
+/// A car parked at the side of the road.
+/// </summary>
+public class RoadsideVehicle : Vehicle
+{
+}
