@@ -66,14 +66,7 @@ namespace UnityEngine
 			Time.time += Time.deltaTime;
 			Time.unscaledTime += dt;
 			Input.NewFrame();
-			foreach (MonoBehaviour b in behaviours.ToArray())
-			{
-				if (b.Live && !b.started)
-				{
-					b.started = true;
-					if (Call(b, "Start") is System.Collections.IEnumerator routine) b.StartCoroutine(routine);
-				}
-			}
+			StartNew();
 			foreach (MonoBehaviour b in behaviours.ToArray())
 				if (b.Live && b.started) Call(b, "Update");
 			foreach (MonoBehaviour b in behaviours.ToArray())
@@ -91,6 +84,19 @@ namespace UnityEngine
 			if (pendingLoad) LoadScene();
 		}
 
+		static void StartNew()
+		{
+			foreach (MonoBehaviour b in behaviours.ToArray())
+			{
+				if (b.Live && !b.started)
+				{
+					b.started = true;
+					if (Call(b, "Start") is System.Collections.IEnumerator routine) b.StartCoroutine(routine);
+				}
+			}
+		}
+
+		/// <summary>A loaded scene gets its Starts at once, before anything else runs or shows.</summary>
 		internal static void LoadScene()
 		{
 			pendingLoad = false;
@@ -101,6 +107,7 @@ namespace UnityEngine
 			finally { building = false; }
 			foreach (GameObject root in roots.ToArray())
 				if (root.activeSelf) Activated(root);
+			StartNew();
 		}
 
 		internal static void Destroy(Object obj, float t)
