@@ -39,10 +39,12 @@ public abstract class GameTest : IDisposable
 		return typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(value, null);
 	}
 
-	protected void Start(string save = null)
+	/// <summary>Starts the game on the given save; setup runs first, on the fresh statics.</summary>
+	protected void Start(string save = null, Action setup = null)
 	{
 		Engine.Reset();
 		foreach (var (field, value) in firstValues) field.SetValue(null, Copy(value));
+		setup?.Invoke();
 		Directory.CreateDirectory(saveFolder);
 		if (save != null) File.WriteAllText(SavePath, save);
 		Host.Start(saveFolder);
