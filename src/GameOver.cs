@@ -228,7 +228,7 @@ public class GameOver : MenuScreen
             int th = Mathf.CeilToInt((float)Var.score * t);
             if (lastth != th)
             {
-                if (!counterAudioSource.isPlaying)
+                if (!counterAudioSource.isPlaying && Audio.enabled)
                 {
                     counterAudioSource.Play();
                 }

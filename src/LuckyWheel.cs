@@ -99,7 +99,7 @@ public class LuckyWheel : MenuScreen {
     /// </summary>
     void Update() {
         if(active) {
-            if(carSounds.source.isPlaying == false) {
+            if(carSounds.source.isPlaying == false && Audio.enabled) {
                 carSounds.source.Play();
             }
             if(carSounds.volume < 1f)

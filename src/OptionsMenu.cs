@@ -41,6 +41,8 @@ public class OptionsMenu : MenuScreen {
     }
 
     public void RestorePurchasesButton() {
+        The.gameUI.ShowBlocker();
+        Billing.RestorePurchases(NoAdsPaid);
     }
 
     public void PrivacyButton() {
@@ -48,6 +50,15 @@ public class OptionsMenu : MenuScreen {
     }
 
     public void NoAdsButton() {
+        The.gameUI.ShowBlocker();
+        Billing.Buy("no_ads", NoAdsPaid);
+    }
+
+    void NoAdsPaid(bool paid) {
+        if (paid) {
+            Var.adsEnabled = false;
+            Refresh();
+        }
     }
 
     public void Refresh() {
