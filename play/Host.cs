@@ -130,6 +130,7 @@ public static class Host
 		Image image = go.GetComponent<Image>();
 		if (image != null && image.fillAmount < 1) text.Append("  fill=").Append(image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
 		if (!(go.transform is RectTransform)) text.Append("  at ").Append(go.transform.position);
+		if (go.GetComponent<MeshFilter>() is MeshFilter mesh && mesh.sharedMesh != null) text.Append("  mesh=").Append(mesh.sharedMesh.name);
 		text.AppendLine();
 		var names = new Dictionary<string, int>();
 		foreach (Transform child in go.transform)

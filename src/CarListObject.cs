@@ -79,7 +79,7 @@ public class CarListObject : MonoBehaviour
             carObj = Instantiate(data.model, carParent);
             carParent.localScale /= data.vehicleLength;
 
-            if(LuckyWheel.lastCars.Count > 1 && LuckyWheel.lastCars[LuckyWheel.lastCars.Count-1] == data.carName)
+            if(LuckyWheel.lastCars.Count > 1 && LuckyWheel.lastCars[LuckyWheel.lastCars.Count-1] == data.carName && data.carsOwned > 1)
                 SetParkingBonus(data.GetParkingBonus(data.carsOwned - 1), false);
             else
                 SetParkingBonus(data.GetParkingBonus(), false);
