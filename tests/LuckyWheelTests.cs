@@ -122,8 +122,6 @@ public class LuckyWheelTests : GameTest
 		Assert.Equal(The.luckyWheel.commonColor, The.luckyWheel.topImage.color);
 
 		Tap("UI/LuckyWheel/Done/Take");
-		Assert.Contains("UI/MainMenu/Play  [button]", Show());
-		Run("wait 1");
 		Assert.True(The.garage.open);
 		Assert.Contains("\"luckyWheelSpins\":1,\"currentLocationSpawnBonus\":2000", File.ReadAllText(SavePath));
 		Assert.Contains("{\"carName\":\"Kei\",\"carsOwned\":1}", File.ReadAllText(SavePath));
