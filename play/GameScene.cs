@@ -459,7 +459,7 @@ public static class GameScene
 		AdvancedRigidbody feedback = go.AddComponent<AdvancedRigidbody>();
 		feedback.collisionSets = new[]
 		{
-			new AdvancedRigidbody.CollisionFeedback { Name = "bump", minImpact = 0.5f, maxImpact = 5, sounds = new[] { Clip("bump") }, volume = 0.2f, randomPitch = 0.1f, effects = new GameEffect[0] },
+			new AdvancedRigidbody.CollisionFeedback { Name = "bump", minImpact = 0.5f, maxImpact = 6, sounds = new[] { Clip("bump") }, volume = 0.2f, randomPitch = 0.1f, effects = new GameEffect[0] },
 			new AdvancedRigidbody.CollisionFeedback { Name = "crash", minImpact = 5, maxImpact = 100, sounds = new[] { Clip("crash1"), Clip("crash2") }, volume = 0.1f, randomPitch = 0.2f, effects = new[] { crash } },
 		};
 		return skin;
@@ -540,7 +540,7 @@ public static class GameScene
 		cam.transform.rotation = Quaternion.Euler(35, 0, 0);
 		cam.AddComponent<Camera>();
 		GameCamera gameCamera = cam.AddComponent<GameCamera>();
-		gameCamera.shakeCurve = AnimationCurve.Linear(0, 0, 1, 0);
+		gameCamera.shakeCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
 		gameCamera.finishCutsceneCurve = Curve();
 	}
 }

@@ -112,6 +112,14 @@ public class World : MonoBehaviour
 
 	void LaySide(int side, ref float last)
 	{
+		// A piece that cleared its obstacle set the side back to the obstacle's end; the cars laid
+		// past that go, to be laid again from there.
+		foreach (Vehicle vehicle in vehicles)
+		{
+			Vector3 pos = vehicle.transform.position;
+			if (pos.x * side > 0 && pos.z + vehicle.skin.vehicleLength * 0.5f > last)
+				vehicle.Kill();
+		}
 		while (last < roadEnd)
 		{
 			VehicleSkin look = The.gameLogic.GetNextCar(sideCars, true);
