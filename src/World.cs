@@ -93,21 +93,24 @@ public class World : MonoBehaviour
 	void Extend()
 	{
 		while (roadEnd < The.player.transform.position.z + viewDistance)
-		{
-			RoadPiece prefab = currentEnvironment.baseChunks[Random.Range(0, currentEnvironment.baseChunks.Length)];
-			if (Random.value > prefab.chanceOfSpawning)
-				continue;
-
-			RoadPiece piece = Instantiate(prefab, transform);
-			piece.transform.position = new Vector3(0f, 0f, roadEnd);
-			if (piece.randomSide && Random.value < 0.5f)
-				piece.transform.localScale = new Vector3(-1f, 1f, 1f);
-			piece.Setup();
-			pieces.Add(piece);
-			roadEnd += pieceLength;
-		}
+			LayPiece();
 		LaySide(-1, ref lastLeftSidePosition);
 		LaySide(1, ref lastRightSidePosition);
+	}
+
+	void LayPiece()
+	{
+		RoadPiece prefab = currentEnvironment.baseChunks[Random.Range(0, currentEnvironment.baseChunks.Length)];
+		if (Random.value > prefab.chanceOfSpawning)
+			return;
+
+		RoadPiece piece = Instantiate(prefab, transform);
+		piece.transform.position = new Vector3(0f, 0f, roadEnd);
+		if (piece.randomSide && Random.value < 0.5f)
+			piece.transform.localScale = new Vector3(-1f, 1f, 1f);
+		piece.Setup();
+		pieces.Add(piece);
+		roadEnd += pieceLength;
 	}
 
 	void LaySide(int side, ref float last)
@@ -149,9 +152,15 @@ public class World : MonoBehaviour
 		if (spot)
 			Destroy(spot.gameObject);
 
+		// The road is laid up to the spot, so that its piece is known to allow parking.
 		float z = The.player.transform.position.z + distance;
-		while (!Allows(z, true))
-			z += 1f;
+		while (z >= roadEnd || !Allows(z, true))
+		{
+			if (z >= roadEnd)
+				LayPiece();
+			else
+				z += 1f;
+		}
 
 		spot = Instantiate(The.resources.prefabs.parkingSpot, transform);
 		spot.transform.position = new Vector3(0f, 0f, z);

@@ -245,7 +245,7 @@ public class DriveTests : GameTest
 
 		Drive(illegal: true);   // passing an illegal spot brings the next one
 		float first = Spot.position.z;
-		Run("wait 3.5");
+		Run("wait " + ((first + Var.GetParkingSpotSize() / 2 + Var.parkingSpaceBuffer - The.player.transform.position.z) / Var.carSpeed + 0.1f).ToString(CultureInfo.InvariantCulture));
 		Assert.Equal(GameState.InGame, GameLogic.gameState);
 		Assert.True(Spot.position.z > first);
 

@@ -9,7 +9,7 @@ public class ReviveGameOverTests : GameTest
 	/// <summary>Starts a drive with no illegal spots.</summary>
 	void Drive(string save = Tutored)
 	{
-		Start(save, () => SayKit.gameConfig.illegalParkingSpotStartPercent = 0);
+		Start(save, () => SayKit.gameConfig.illegalParkingSpotStartPercent = SayKit.gameConfig.illegalParkingSpotEndPercent = 0);
 		Tap("UI/MainMenu/Play");
 	}
 

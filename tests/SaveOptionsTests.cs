@@ -13,6 +13,7 @@ public class SaveOptionsTests : GameTest
 	{
 		SayKit.gameConfig.showTutorialPopup = false;
 		SayKit.gameConfig.revivePointsTreshold = 0;
+		SayKit.gameConfig.illegalParkingSpotStartPercent = 0;
 		Tap("UI/MainMenu/Play");
 		Run("wait 8");
 		Assert.Equal(GameState.GameOver, GameLogic.gameState);
