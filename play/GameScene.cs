@@ -225,8 +225,6 @@ public static class GameScene
 		over.gameOverHeader = Label("GameOverHeader", g, "GAME OVER").gameObject;
 		over.scoreBar = Bar("ScoreBar", g);
 		over.scoreNumberText = Label("Score", g);
-		over.levelText = Label("Level", g);
-		over.goalTextComplete = Localized("Goal", g);
 		over.scoreInfoText = Label("Info", g, "SCORE").gameObject;
 		over.levelCompleteObj = Label("LevelComplete", g, "LEVEL COMPLETE").gameObject;
 		over.levelCompleteCheck = Picture("Check", over.levelCompleteObj.transform).gameObject;

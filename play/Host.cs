@@ -65,7 +65,7 @@ public static class Host
 				return "";
 			case "show":
 				GameObject root = Find(rest ?? "UI");
-				if (root == null) return "error: nothing at " + arg;
+				if (root == null) return "error: nothing at " + rest;
 				var text = new StringBuilder();
 				Show(root, PathOf(root), text);
 				return text.ToString();
