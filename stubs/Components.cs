@@ -9,8 +9,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public Color backgroundColor = Color.black;
-		public float fieldOfView = 60;
-		public static Camera main => FindObjectOfType<Camera>();
 	}
 
 	public class Light : Behaviour
@@ -27,18 +25,14 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		public Vector3 velocity, angularVelocity;
-		public bool isKinematic, useGravity = true;
-		public float mass = 1, maxAngularVelocity = 7;
+		public float maxAngularVelocity = 7;
 		internal bool sleeping;
 		public void Sleep() => sleeping = true;
-		public void WakeUp() => sleeping = false;
-		public void AddForce(Vector3 force) => velocity += force / mass;
 	}
 
 	public class Collider : Component
 	{
-		public bool enabled = true, isTrigger;
+		public bool enabled = true;
 	}
 
 	public class BoxCollider : Collider
@@ -65,7 +59,6 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-		public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
 	}
 
 	public class Renderer : Component
@@ -80,12 +73,10 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1, pitch = 1, minDistance = 1, spatialBlend;
-		public bool loop, playOnAwake = true;
+		public float volume = 1, pitch = 1, minDistance = 1;
 		[NonSerialized] public bool isPlaying;
 		public void Play() => isPlaying = true;
 		public void Stop() => isPlaying = false;
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1) { }
 	}
 
 	public class ParticleSystem : Component
@@ -101,14 +92,13 @@ namespace UnityEngine
 	{
 		[NonSerialized] public List<string> calls = new List<string>();
 		public void SetTrigger(string name) => calls.Add(name);
-		public void ResetTrigger(string name) { }
 		public void SetBool(string name, bool value) => calls.Add(name + "=" + value);
 	}
 
 	public class CanvasGroup : Component
 	{
 		public float alpha = 1;
-		public bool interactable = true, blocksRaycasts = true;
+		public bool interactable = true;
 	}
 
 	public class Canvas : Behaviour

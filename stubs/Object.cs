@@ -36,16 +36,6 @@ namespace UnityEngine
 			if (go) go.transform.root.gameObject.keep = true;
 		}
 
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			foreach (GameObject root in Engine.roots)
-			{
-				T found = root.GetComponentInChildren<T>();
-				if (found) return found;
-			}
-			return null;
-		}
-
 		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null, null);
 
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, null, null);

@@ -15,8 +15,6 @@ namespace UnityEngine
 		public static float time { get; internal set; }
 		public static float unscaledTime { get; internal set; }
 		public static float timeScale { get; set; } = 1;
-		public static float realtimeSinceStartup => unscaledTime;
-		public static int frameCount => Engine.frameCount;
 	}
 
 	public static class Application
@@ -40,7 +38,6 @@ namespace UnityEngine
 	{
 		public static bool isDebugBuild => true;
 		public static void Log(object message) => Engine.Print("Log: " + message);
-		public static void LogWarning(object message) => Engine.Print("Warning: " + message);
 		public static void LogError(object message) => Engine.Print("Error: " + message);
 	}
 
@@ -72,12 +69,7 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) => Values.ContainsKey(key);
 		public static void SetInt(string key, int value) => Set(key, value.ToString());
-		public static void SetFloat(string key, float value) => Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
-		public static void SetString(string key, string value) => Set(key, value);
 		public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out string v) ? int.Parse(v) : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out string v) ? float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : defaultValue;
-		public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out string v) ? v : defaultValue;
-		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void Save() => File.WriteAllText(loadedFrom ?? Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), JsonSerializer.Serialize(Values));
 	}
 
@@ -96,7 +88,7 @@ namespace UnityEngine
 	/// <summary>One touch (or mouse button), set by the host between frames.</summary>
 	public static class Input
 	{
-		static bool held, wasHeld, down, up;
+		static bool held, wasHeld, down;
 		public static Vector3 mousePosition { get; private set; }
 
 		public static void SetTouch(bool touching, Vector3 position)
@@ -108,14 +100,11 @@ namespace UnityEngine
 		internal static void NewFrame()
 		{
 			down = held && !wasHeld;
-			up = !held && wasHeld;
 			wasHeld = held;
 		}
 
 		public static bool GetMouseButton(int button) => button == 0 && held;
 		public static bool GetMouseButtonDown(int button) => button == 0 && down;
-		public static bool GetMouseButtonUp(int button) => button == 0 && up;
-		public static int touchCount => held ? 1 : 0;
 	}
 
 	public static class Screen
@@ -149,17 +138,13 @@ namespace UnityEngine
 	{
 		public static Color color;
 		public static void DrawCube(Vector3 center, Vector3 size) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
 	public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-	public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	public class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
 	public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 	public class CreateAssetMenuAttribute : Attribute { public string menuName { get; set; } public string fileName { get; set; } public int order { get; set; } }
-	public class RequireComponent : Attribute { public RequireComponent(Type type) { } }
 }
 
 namespace UnityEngine.Serialization
@@ -169,17 +154,9 @@ namespace UnityEngine.Serialization
 
 namespace UnityEngine.SceneManagement
 {
-	public struct Scene
-	{
-		public string name;
-		public int buildIndex;
-	}
-
 	/// <summary>A load happens at the end of the frame and calls the scene builder of the host.</summary>
 	public static class SceneManager
 	{
 		public static void LoadScene(int index) => Engine.pendingLoad = true;
-		public static void LoadScene(string name) => Engine.pendingLoad = true;
-		public static Scene GetActiveScene() => new Scene { name = "Game", buildIndex = 0 };
 	}
 }
