@@ -56,7 +56,7 @@ public class DebugMenu : MonoBehaviour
 
             if (Var.selectedCars.Count < 4)
             {
-                Var.selectedCars.Add(saveCar);
+                Var.selectedCars.Add(new SaveCar(car.carName, 1));
             }
 
             Var.Save();

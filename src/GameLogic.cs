@@ -85,7 +85,8 @@ public class GameLogic : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Ends the drive, or offers a revive when allowed and the goal is near. Acts only in game.
+	/// Ends the drive, or offers a revive when allowed and the goal is near; the best score is kept
+	/// either way. Acts only in game.
 	/// </summary>
 	public void GameOver(LoseType lose, GameOverType type, bool canRevive)
 	{
@@ -94,6 +95,12 @@ public class GameLogic : MonoBehaviour
 
 		loseType = lose;
 		gameOverType = type;
+
+		if (Var.score > Var.bestScore)
+		{
+			Var.bestScore = (int)Var.score;
+			Social.ReportScore(Var.bestScore, Var.androidLeaderboard, success => { });
+		}
 
 		float missing = Var.scoreToNextLevel - Var.score;
 		if (canRevive && missing > 0 && Var.currentReviveCount < Var.reviveAmount && missing <= Var.revivePointsTreshold && Random.value < Var.reviveTreshold)
@@ -111,11 +118,6 @@ public class GameLogic : MonoBehaviour
 		}
 
 		gameState = GameState.GameOver;
-		if (Var.score > Var.bestScore)
-		{
-			Var.bestScore = (int)Var.score;
-			Social.ReportScore(Var.bestScore, Var.androidLeaderboard, success => { });
-		}
 		Var.Save();
 
 		MenuScreen.Open(The.gameUI.gameOver);

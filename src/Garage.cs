@@ -339,6 +339,8 @@ public class Garage : MenuScreen
         clickedCar = null;
         tempCard = null;
         fading = false;
+        LuckyWheel.lastCars = new List<string>();
+        unlockedGradient.gameObject.SetActive(false);
 	}
 
     public void BackBtn()
@@ -577,8 +579,8 @@ public class Garage : MenuScreen
 
         yield return new WaitForSecondsRealtime(1.5f);
 
-        // In the tutorial the gradient and overlay stay until the player picks a slot; lastCars is
-        // kept, so the highlight repeats when the garage reopens.
+        // In the tutorial the gradient and overlay stay until the player picks a slot, which clears
+        // them and lastCars in ChangeSelectedCards; until then the highlight repeats on reopening.
         if (isTutorial && !selectionClicked)
         {
             fading = false;

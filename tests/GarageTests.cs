@@ -103,6 +103,10 @@ public class GarageTests : GameTest
 		Tap(Slot + "#2");
 		Run("wait 1");
 		Assert.Equal(new[] { "Hatchback", "Pickup", "EMPTY SLOT", "EMPTY SLOT" }, Cards("UI/Garage/Content/Selected"));
+		Assert.False(The.garage.unlockedGradient.gameObject.activeSelf);
+		Run("tap UI/Garage/Back", "tap UI/MainMenu/Garage", "wait 6");
+		Assert.Empty(Cards("UI/Garage/ClickedCard"));
+		Assert.Equal(new[] { "Hatchback", "Pickup" }, Var.selectedCars.ConvertAll(c => c.carName));
 	}
 
 	[Fact]

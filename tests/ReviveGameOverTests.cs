@@ -69,13 +69,15 @@ public class ReviveGameOverTests : GameTest
 		Tap("UI/InGame/TapToContinue");
 		Assert.Equal(GameState.InGame, GameLogic.gameState);
 
-		Drive("{\"tutorialComplete\":true,\"currentLevel\":2}");
+		Drive("{\"tutorialComplete\":true,\"currentLevel\":2,\"bestScore\":5}");
 		GameLogic.parkingsLeft = 1;
 		Park(1);
 		Tap("UI/GameOver/ReviveButtons/NoThanks");
 		over = Show("UI/GameOver");
 		Assert.Contains("GameOverHeader  \"GAME OVER\"", over);
 		Assert.DoesNotContain("ReviveButtons", over);
+		Run("wait 2", "tap UI/GameOver/Buttons/NoThanks", "wait 0.1");
+		Assert.Contains("\"BEST: $10\"", Show("UI/MainMenu"));
 	}
 
 	[Fact]

@@ -141,6 +141,11 @@ public class SaveOptionsTests : GameTest
 	public void DebugMenuSwitchesGivesSkipsAndClears()
 	{
 		Start();
+		Run("tap UI/MainMenu/Debug", "tap UI/DebugMenu/Menu/AllCars", "tap UI/DebugMenu/Menu/Close");
+		Var.currentLocationSpawnBonus = 1e9f;
+		Run("tap UI/MainMenu/LuckyWheel", "tap UI/LuckyWheel/Spin/Stop", "wait 3", "tap UI/LuckyWheel/Done/Take", "wait 6");
+		Assert.EndsWith("cars owned: 2", Engine.printed.Find(line => line.Contains("owned car: ")));
+		Tap("UI/Garage/Back");
 		Tap("UI/MainMenu/Debug");
 		Assert.Equal(0, Time.timeScale);
 		string menu = Show("UI/DebugMenu");
