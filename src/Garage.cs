@@ -250,6 +250,7 @@ public class Garage : MenuScreen
             yield break;
 
         selectionClicked = true;
+        LuckyWheel.lastCars = new List<string>();
 
         ShakeSeletedCars(false);
         fading = true;
@@ -339,7 +340,6 @@ public class Garage : MenuScreen
         clickedCar = null;
         tempCard = null;
         fading = false;
-        LuckyWheel.lastCars = new List<string>();
         unlockedGradient.gameObject.SetActive(false);
 	}
 

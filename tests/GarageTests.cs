@@ -101,9 +101,10 @@ public class GarageTests : GameTest
 		Assert.Contains(Slot + "#2/PlaceHere  \"TAP TO PLACE\"", Show("UI/Garage"));
 		Run("wait 4");
 		Tap(Slot + "#2");
-		Run("wait 1");
+		Run("wait 2");
 		Assert.Equal(new[] { "Hatchback", "Pickup", "EMPTY SLOT", "EMPTY SLOT" }, Cards("UI/Garage/Content/Selected"));
 		Assert.False(The.garage.unlockedGradient.gameObject.activeSelf);
+		Assert.Empty(Cards("UI/Garage/ClickedCard"));
 		Run("tap UI/Garage/Back", "tap UI/MainMenu/Garage", "wait 6");
 		Assert.Empty(Cards("UI/Garage/ClickedCard"));
 		Assert.Equal(new[] { "Hatchback", "Pickup" }, Var.selectedCars.ConvertAll(c => c.carName));
