@@ -77,7 +77,7 @@ public class CarListObject : MonoBehaviour
         {
             sprite = GameUI.GetCarRaritySprite(rarity);
             carObj = Instantiate(data.model, carParent);
-            carParent.localScale /= data.vehicleLength;
+            carParent.localScale = The.garage.carObjectTemplate.carParent.localScale / data.vehicleLength;
 
             if(LuckyWheel.lastCars.Count > 1 && LuckyWheel.lastCars[LuckyWheel.lastCars.Count-1] == data.carName && data.carsOwned > 1)
                 SetParkingBonus(data.GetParkingBonus(data.carsOwned - 1), false);

@@ -95,6 +95,7 @@ public class GameCamera : MonoBehaviour {
 		// Only one shake runs at a time; a new impact replaces the tilt in progress.
 		if (shakeCoroutine != null) {
 			StopCoroutine(shakeCoroutine);
+			roll = 0f;
 		}
 		shakeCoroutine = StartCoroutine (ShakeCoroutine (dir, amount, duration));
 	}

@@ -498,7 +498,7 @@ public class GameUI : MonoBehaviour
     public IEnumerator UseSocialDelay()
     {
         // Clears a stale launchedApp flag so a later social click starts fresh.
-        yield return new WaitForSecondsRealtime(1);
+        yield return new WaitForSeconds(1);
         launchedApp = false;
     }
     public IEnumerator CheckApp(string webLink)
@@ -666,7 +666,7 @@ public class GameUI : MonoBehaviour
 		if (type == (int)RewardedType.OpenBonusLuckyWheelByRewardedVideo_Empty)
 		{
 			OpenLuckyWheelMenu();
-			ContinueGame();
+			RestartGame();
 		}
 	}
 }

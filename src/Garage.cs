@@ -47,7 +47,7 @@ public class Garage : MenuScreen
 
     public override void Start()
     {
-        base.Awake();
+        base.Start();
     }
 
     public void Setup()

@@ -268,8 +268,9 @@ public class LuckyWheel : MenuScreen {
                     }
                 }
 
-                // If no car meets the condition, chosenCar is null.
-                chosenCar = closest;
+                // If no car meets the condition, the newest car, the last one coming in its lane, is
+                // taken.
+                chosenCar = closest ? closest : cars[cars.Count - 1];
                 StartCoroutine(StopWheelCoroutine());
                 spinUIHolder.SetActive(false);
                 break;

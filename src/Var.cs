@@ -296,7 +296,7 @@ public class Var
             currentlvl = currentLevel;
 
         if (currentlvl <= illegalParkingSpotEndLevel)
-            return 1 - Mathf.Lerp(illegalParkingSpotStartPercent, illegalParkingSpotEndPercent, (float)(currentlvl - 1) / (illegalParkingSpotEndLevel - 1));
+            return 1 - Mathf.Lerp(illegalParkingSpotStartPercent, illegalParkingSpotEndPercent, (float)(currentlvl - 1) / Mathf.Max(illegalParkingSpotEndLevel - 1, 1));
 
         UnityEngine.Random.InitState(currentlvl * 15);
 
@@ -321,7 +321,7 @@ public class Var
             currentlvl = currentLevel;
 
         if (currentlvl <= parkingSpotEndLevel)
-            return Mathf.Lerp(parkingSpotStartSize, parkingSpotEndSize, ((float)currentlvl - 1) / ((float)parkingSpotEndLevel - 1));
+            return Mathf.Lerp(parkingSpotStartSize, parkingSpotEndSize, ((float)currentlvl - 1) / Mathf.Max((float)parkingSpotEndLevel - 1, 1));
 
         return parkingSpotSize = parkingSpotEndSize;
     }

@@ -131,6 +131,10 @@ public class DriveTests : GameTest
 		GameLogic.parkingsLeft = 2;
 		ParkAt(1);
 		Assert.Contains("LastCar  \"LAST CAR\"", Show("UI/InGame"));
+		Run("wait 0.1");
+		ParkAt(1);
+		Run("wait 0.5");
+		Assert.Equal(0f, The.camera.roll);   // a shake cut by another leaves the camera level
 		Assert.Empty(Engine.exceptions);
 	}
 

@@ -42,10 +42,12 @@ public class LuckyWheelTests : GameTest
 	[Fact]
 	public void TheMenuAdTheBonusAndTheGameOverButtonsOpenTheWheel()
 	{
-		Start("{\"stars\":2}");
+		Start("{\"stars\":2,\"lossCount\":1}");
 		Tap("UI/MainMenu/LuckyWheel");
 		Assert.Contains("Rewarded video 11 watched", Engine.printed);
 		AssertOpened();
+		Assert.Equal(1, Var.lossCount);
+		Assert.DoesNotContain("SayKit: show interstitial game_over", Engine.printed);
 
 		Start("{\"stars\":2}");
 		Tap("UI/MainMenu/BonusWheel");
@@ -140,6 +142,12 @@ public class LuckyWheelTests : GameTest
 		cars[2].localPosition = new Vector3(-250, -260);
 		StopAndWait();
 		Assert.Equal(The.luckyWheel.transform, cars[1].parent);
+
+		Start();
+		Run("tap UI/MainMenu/LuckyWheel", "wait 1");
+		foreach (Transform car in Lanes()) car.localPosition = new Vector3(car.localPosition.x, car.localPosition.x < 0 ? -150 : 150);
+		StopAndWait();
+		Assert.Contains("UI/LuckyWheel/Done/Take  [button]", Show("UI/LuckyWheel"));
 	}
 
 	[Fact]
