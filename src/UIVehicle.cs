@@ -63,11 +63,10 @@ public class UIVehicle : MonoBehaviour
 			Destroy(skin.boxCollider);
 		}
 
-		Transform[] chillin = GetComponentsInChildren<Transform>();
-		foreach (Transform theManTheMyth in chillin)
+		foreach (Transform child in GetComponentsInChildren<Transform>())
 		{
 			// Layer 5 is Unity's built-in UI layer, so the whole car renders with the interface.
-			theManTheMyth.gameObject.layer = 5;
+			child.gameObject.layer = 5;
 		}
 	}
 
@@ -96,7 +95,6 @@ public class UIVehicle : MonoBehaviour
 			progress += Time.unscaledDeltaTime * 2;
 
 			float animPos = parkingCurve.Evaluate(progress);
-			float slowAnimPos = slowParkingCurve.Evaluate(progress);
 
 			Vector3 newPos = transform.localPosition;
 			newPos.x = Mathf.Lerp(startX, 0, animPos);
