@@ -60,7 +60,7 @@ public class Garage : MenuScreen
         SortCars();
         carListObjects = new List<CarListObject>();
         SetSelectedCars();
-        PopupateCarList();
+        PopulateCarList();
 
         unlockedGradient.gameObject.SetActive(false); 
     }
@@ -73,7 +73,7 @@ public class Garage : MenuScreen
         }
     }
 
-    public void PopupateCarList()
+    public void PopulateCarList()
     {
         //clear list
         foreach (var parent in carListParents)
@@ -160,7 +160,7 @@ public class Garage : MenuScreen
             yield break;
 
         The.garage.clickedCar = obj;
-        ShakeSeletedCars(true, isTutorial);
+        ShakeSelectedCars(true, isTutorial);
         fading = true;
 
         Audio.PlayClip(The.resources.sounds.carSlideToGarage, 1);
@@ -212,7 +212,7 @@ public class Garage : MenuScreen
         if (fading)
             yield break;
 
-        ShakeSeletedCars(false);
+        ShakeSelectedCars(false);
         fading = true;
 		selectFadeBG.gameObject.SetActive(true);
 		// Relies on tempCard and clickedCar having been set by SelectCard; the clone slides from
@@ -252,26 +252,26 @@ public class Garage : MenuScreen
         selectionClicked = true;
         LuckyWheel.lastCars = new List<string>();
 
-        ShakeSeletedCars(false);
+        ShakeSelectedCars(false);
         fading = true;
 
-        // The pool list is rebuilt here, and PopupateCarList leaves out every car that is already
+        // The pool list is rebuilt here, and PopulateCarList leaves out every car that is already
         // in Var.selectedCars.
         carListObjects = new List<CarListObject>();
 
-        PopupateCarList();
+        PopulateCarList();
 
-        CarListObject g = obj;
+        CarListObject outgoingCard = obj;
         Vector3 pos = Vector3.zero;
 
         // A null data means the chosen slot was empty, so no car needs to fly out of it.
         if (obj.data != null)
         {
-            g = Instantiate(obj, clickedCardTarget);
-            g.transform.SetAsLastSibling();
+            outgoingCard = Instantiate(obj, clickedCardTarget);
+            outgoingCard.transform.SetAsLastSibling();
             // Two units in front of the target depth keep the outgoing card drawn above tempCard
             // while they cross.
-            g.transform.position = new Vector3(obj.transform.position.x, obj.transform.position.y, clickedCardTarget.transform.position.z - 2);
+            outgoingCard.transform.position = new Vector3(obj.transform.position.x, obj.transform.position.y, clickedCardTarget.transform.position.z - 2);
             pos = new Vector3(0, 0, clickedCardTarget.transform.position.z - 2);
             // Waits one frame so the rebuilt list has laid itself out before its card positions
             // are read.
@@ -291,7 +291,7 @@ public class Garage : MenuScreen
 
         Audio.PlayClip(The.resources.sounds.carSlideToGarage);
 
-        Vector3 carPos = g.transform.position;
+        Vector3 carPos = outgoingCard.transform.position;
         Vector3 tempCarPos = tempCard.transform.position;
         // tempCard moves to the slot's own position, which is the place obj occupied when the loop
         // began.
@@ -299,7 +299,7 @@ public class Garage : MenuScreen
         
         if (obj.data != null)
         {
-            g.transform.position = carPos;
+            outgoingCard.transform.position = carPos;
         }
 
         // Empties the slot during the move so it doesn't show the old car under the incoming card.
@@ -313,7 +313,7 @@ public class Garage : MenuScreen
         {
             if (obj.data != null)
             {
-                g.transform.position = Vector3.Lerp(carPos, pos, The.gameUI.speedCurve.Evaluate(carT));
+                outgoingCard.transform.position = Vector3.Lerp(carPos, pos, The.gameUI.speedCurve.Evaluate(carT));
             }
             
             tempCard.transform.position = Vector3.Lerp(tempCarPos, carTargetPos, The.gameUI.speedCurve.Evaluate(carT));
@@ -330,7 +330,7 @@ public class Garage : MenuScreen
         Destroy(tempCard.gameObject);
         if (obj.data != null)
         {
-            Destroy(g.gameObject);
+            Destroy(outgoingCard.gameObject);
         }
         selectFadeBG.gameObject.SetActive(false);
         // tempCard.data can still be read after Destroy because the object is only removed at the
@@ -369,7 +369,7 @@ public class Garage : MenuScreen
         }
     }
     
-    void ShakeSeletedCars(bool shake, bool isTutorial = false)
+    void ShakeSelectedCars(bool shake, bool isTutorial = false)
     {
         // In the tutorial only the first empty slot shakes, to point the player at where the new
         // car should go.
@@ -491,7 +491,7 @@ public class Garage : MenuScreen
 
         yield return new WaitForSecondsRealtime(0.1f);
 
-        RectTransform carRectTransform = car.GetComponent<RectTransform>();
+        RectTransform carRect = car.GetComponent<RectTransform>();
 
         int oldParkingBonus = 0;
         // For a duplicate, the bonus starts at its value before the new copy was added and then
@@ -502,7 +502,6 @@ public class Garage : MenuScreen
             car.SetParkingBonus(oldParkingBonus, true);
         }
 
-        var carRect = car.GetComponent<RectTransform>();
         // An override-sorting canvas draws this card above the gradient; it is removed again at
         // the end.
         var carCanvas = car.gameObject.AddComponent<Canvas>();
@@ -511,7 +510,7 @@ public class Garage : MenuScreen
         carCanvas.sortingOrder = 2;
         if (!car.inTopSelection && !isTutorial)
         {
-            content.anchoredPosition = new Vector2(content.anchoredPosition.x, -carRectTransform.anchoredPosition.y - 50f);
+            content.anchoredPosition = new Vector2(content.anchoredPosition.x, -carRect.anchoredPosition.y - 50f);
         }
         // Moved 7 units forward in depth while highlighted, and moved back by the same amount
         // afterwards.
