@@ -34,7 +34,7 @@ public class GameOver : MenuScreen
     public Sprite starFull;
     bool buttonsPressed;
 
-    Coroutine gameOverCorountine;
+    Coroutine gameOverCoroutine;
 
     LevelPlate levelPlate;
 
@@ -95,19 +95,19 @@ public class GameOver : MenuScreen
 
         // Stops any sequence still running from an earlier call, so two count-ups never write to
         // the bar and texts at once.
-        if (gameOverCorountine != null) StopCoroutine(gameOverCorountine);
+        if (gameOverCoroutine != null) StopCoroutine(gameOverCoroutine);
 
         // In the revive state the bar and score are set at once without animation. The animated
         // sequence starts only once the state is GameOver.
         if (GameLogic.gameState == GameState.Revive)
         {
-            scoreBar.SetValue(Mathf.Lerp(0f, 1f, (float)Var.score / (float)Var.GetPointsToBeatLevel(Var.currentLevel)));
+            scoreBar.SetValue(Mathf.Lerp(0f, 1f, Var.score / Var.GetPointsToBeatLevel(Var.currentLevel)));
             scoreNumberText.text = "$" + (int)Var.score;
         }
 
 
         if (GameLogic.gameState == GameState.GameOver)
-            gameOverCorountine = StartCoroutine(GameOverSequence());
+            gameOverCoroutine = StartCoroutine(GameOverSequence());
 
     }
 
@@ -206,8 +206,8 @@ public class GameOver : MenuScreen
 
         // Fraction of the level goal reached, which can exceed 1. A score of 50 against a goal of
         // 100 gives 0.5, so the bar stops half full; a score of 150 gives 1.5.
-        float target = (float)Var.score / Var.scoreToNextLevel;
-        int lastth = 0;
+        float target = Var.score / Var.scoreToNextLevel;
+        int lastShownScore = 0;
         int starcounter = 0;
 
         if (Var.score >= Var.scoreToNextLevel)
@@ -225,17 +225,17 @@ public class GameOver : MenuScreen
             // Shows the fraction of the final score reached so far, rounded up. The tick sound is
             // restarted only when this whole-number value changes and the sound is not already
             // playing.
-            int th = Mathf.CeilToInt((float)Var.score * t);
-            if (lastth != th)
+            int shownScore = Mathf.CeilToInt(Var.score * t);
+            if (lastShownScore != shownScore)
             {
                 if (!counterAudioSource.isPlaying && Audio.enabled)
                 {
                     counterAudioSource.Play();
                 }
-                lastth = th;
+                lastShownScore = shownScore;
             }
 
-            scoreNumberText.text = "$" + th;
+            scoreNumberText.text = "$" + shownScore;
 
 
             // Advances at 0.8 per second of scaled game time, so the count-up lasts about 1.25
