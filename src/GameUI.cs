@@ -99,7 +99,7 @@ public class GameUI : MonoBehaviour
 
 	public static bool gameCenterAuthenticated;
 
-	private bool clikedSocialButton;
+	private bool clickedSocialButton;
 
 	private Coroutine socialCoroutine;
 
@@ -113,7 +113,7 @@ public class GameUI : MonoBehaviour
 
 		// Screens must be set up before GetByName is called below; each cast throws if the named
 		// screen is not of that type.
-		MenuScreen.SetupMenuScreens(base.transform);
+		MenuScreen.SetupMenuScreens(transform);
 
 		mainMenu = (MainMenu)MenuScreen.GetByName("MainMenu");
 		inGame = MenuScreen.GetByName("InGame");
@@ -471,7 +471,7 @@ public class GameUI : MonoBehaviour
 	{
 		Application.OpenURL(appLink);
 
-		clikedSocialButton = true;
+		clickedSocialButton = true;
 
 		ShowBlocker("Contacting social network...");
 
@@ -518,9 +518,9 @@ public class GameUI : MonoBehaviour
 	/// </summary>
 	void OnApplicationPause()
 	{
-		if (clikedSocialButton)
+		if (clickedSocialButton)
 		{
-			clikedSocialButton = false;
+			clickedSocialButton = false;
 			launchedApp = true;
 		}
 
