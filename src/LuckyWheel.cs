@@ -332,10 +332,10 @@ public class LuckyWheel : MenuScreen {
 
         Audio.PlayClip(The.resources.sounds.rankUp);
         // Default copy count when the car is not owned yet.
-        int cars = 1;
+        int carsOwned = 1;
         foreach(SaveCar car in Var.unlockedCars) {
             if(chosenCar.skin.carName == car.carName) {
-                cars = car.carsOwned;
+                carsOwned = car.carsOwned;
                 playerHasCar = true;
                 break;
             }
@@ -348,7 +348,7 @@ public class LuckyWheel : MenuScreen {
 
         if (playerHasCar) {
             screenTitle.text = "UPGRADE";
-            chosenCar.skin.carsOwned = cars;
+            chosenCar.skin.carsOwned = carsOwned;
             bottomEarningsText.text = "EARNS: <size=16>$" + chosenCar.skin.GetParkingBonus() + "</size><size= 20> <color=#006202>+$" + chosenCar.skin.GetParkingBonusIncrease() + "</color> </size>";
         } else {
             screenTitle.text = "NEW CAR";
@@ -429,21 +429,21 @@ public class LuckyWheel : MenuScreen {
         // starting skins the player does not own yet are offered; otherwise, or if all are owned,
         // the full player car list is used.
         if(The.gameLogic.luckyWheelStartingSkins.Length > Var.luckyWheelSpins + 1) {
-            List<VehicleSkin> allStartingCars = new List<VehicleSkin>();
+            List<VehicleSkin> unownedStartingCars = new List<VehicleSkin>();
             foreach(VehicleSkin startCar in The.gameLogic.luckyWheelStartingSkins) {
-                bool isCarLocked = false;
+                bool isCarOwned = false;
                 foreach (SaveCar p in Var.unlockedCars) {
                     if (startCar.carName == p.carName) {
-                        isCarLocked = true;
+                        isCarOwned = true;
                         break;
                     }
                 }
-                if (!isCarLocked) {
-                    allStartingCars.Add(startCar);
+                if (!isCarOwned) {
+                    unownedStartingCars.Add(startCar);
                 }
             }
-            if (allStartingCars.Count > 0) {
-                carsToRandomize = allStartingCars.ToArray();
+            if (unownedStartingCars.Count > 0) {
+                carsToRandomize = unownedStartingCars.ToArray();
             }
         }
 
