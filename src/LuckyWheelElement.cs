@@ -29,7 +29,7 @@ public class LuckyWheelElement : MonoBehaviour {
         carData = data;
         text.text = data.carName;
         // Layer 5 is applied to the whole element, including the model just added to it.
-        GameObject car = Instantiate(carData.model, carParent);
+        Instantiate(carData.model, carParent);
         GameLogic.SetLayerRecursively(gameObject, 5);
     }
 

@@ -29,7 +29,7 @@ public class Revive : MenuScreen {
     }
 
     public void Setup() {
-        GameObject car = Instantiate(copModel, carParent);
+        Instantiate(copModel, carParent);
         GameLogic.SetLayerRecursively(gameObject, 5);
     }
 

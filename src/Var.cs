@@ -321,7 +321,7 @@ public class Var
             currentlvl = currentLevel;
 
         if (currentlvl <= parkingSpotEndLevel)
-            return Mathf.Lerp(parkingSpotStartSize, parkingSpotEndSize, ((float)currentlvl - 1) / Mathf.Max((float)parkingSpotEndLevel - 1, 1));
+            return Mathf.Lerp(parkingSpotStartSize, parkingSpotEndSize, ((float)currentlvl - 1) / Mathf.Max(parkingSpotEndLevel - 1, 1));
 
         return parkingSpotSize = parkingSpotEndSize;
     }
