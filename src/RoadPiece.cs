@@ -87,8 +87,8 @@ public class RoadPiece : GameEntity {
 
     void OnDrawGizmos() {
         Gizmos.color = Color.green;
-        Vector3 wdAmount = new Vector3(6f, 0.1f, 0.1f);
-        Gizmos.DrawCube(transform.position + new Vector3(0f, 0f, obstacleStart), wdAmount);
-        Gizmos.DrawCube(transform.position + new Vector3(0f, 0f, obstacleEnd), wdAmount);
+        Vector3 markerSize = new Vector3(6f, 0.1f, 0.1f);
+        Gizmos.DrawCube(transform.position + new Vector3(0f, 0f, obstacleStart), markerSize);
+        Gizmos.DrawCube(transform.position + new Vector3(0f, 0f, obstacleEnd), markerSize);
     }
 }
