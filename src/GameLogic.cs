@@ -69,7 +69,7 @@ public class GameLogic : MonoBehaviour
 		Var.carSpeed = Var.defaultCarSpeed;
 		Var.parkingSpaceBuffer = Var.defaultParkingSpaceBuffer;
 		Var.scoreToNextLevel = Var.GetPointsToBeatLevel(Var.currentLevel);
-		Var.sideVehicleChance = Var.SetSideVehicleChance();
+		Var.sideVehicleChance = Var.GetSideVehicleChance();
 		Var.firstRunInSession = false;
 		parkingsLeft = (int)Var.parkingsAllowed;
 

@@ -290,7 +290,7 @@ public class Var
     /// </summary>
     public static int goalIncrease { get { return Mathf.Clamp(SayKit.gameConfig.goalIncrease, 0, 200); } }
 
-    public static float SetSideVehicleChance(int currentlvl = -1)
+    public static float GetSideVehicleChance(int currentlvl = -1)
     {
         if (currentlvl == -1)
             currentlvl = currentLevel;
@@ -301,7 +301,7 @@ public class Var
         UnityEngine.Random.InitState(currentlvl * 15);
 
 
-        float returnFloat = 1 - UnityEngine.Random.Range(illegalParkingSpotRandomMin, illegalParkingSpotRandomMax);
+        float chance = 1 - UnityEngine.Random.Range(illegalParkingSpotRandomMin, illegalParkingSpotRandomMax);
 
         // reset the random seed to the time now 
         try
@@ -313,7 +313,7 @@ public class Var
 
         }
 
-        return returnFloat;
+        return chance;
     }
     public static float GetParkingSpotSize(int currentlvl = -1)
     {

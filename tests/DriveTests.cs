@@ -181,18 +181,18 @@ public class DriveTests : GameTest
 		Assert.Equal(4.5f, Var.GetParkingSpotSize(1));
 		Assert.Equal(4.5f - 1.5f * 15 / 29, Var.GetParkingSpotSize(16), 4);
 		Assert.Equal(3f, Var.GetParkingSpotSize(40));
-		Assert.Equal(0.9f, Var.SetSideVehicleChance(1), 4);
-		Assert.Equal(1 - (0.1f + 0.2f * 10 / 19), Var.SetSideVehicleChance(11), 4);
-		Assert.Equal(0.7f, Var.SetSideVehicleChance(20), 4);
-		Assert.InRange(Var.SetSideVehicleChance(25), 0.6f, 0.8f);
-		Assert.Equal(Var.SetSideVehicleChance(25), Var.SetSideVehicleChance(25));
+		Assert.Equal(0.9f, Var.GetSideVehicleChance(1), 4);
+		Assert.Equal(1 - (0.1f + 0.2f * 10 / 19), Var.GetSideVehicleChance(11), 4);
+		Assert.Equal(0.7f, Var.GetSideVehicleChance(20), 4);
+		Assert.InRange(Var.GetSideVehicleChance(25), 0.6f, 0.8f);
+		Assert.Equal(Var.GetSideVehicleChance(25), Var.GetSideVehicleChance(25));
 		Assert.Equal(100, Var.GetPointsToBeatLevel(1));
 		Assert.Equal(200, Var.GetPointsToBeatLevel(5));
 
 		Drive("{\"tutorialComplete\":true,\"currentLevel\":16}");
 		Assert.Equal(475f, Var.scoreToNextLevel);
 		Assert.Equal(Var.GetParkingSpotSize(16), Spot.Find("Area").localScale.z);
-		Assert.Equal(Var.SetSideVehicleChance(16), Var.sideVehicleChance);
+		Assert.Equal(Var.GetSideVehicleChance(16), Var.sideVehicleChance);
 	}
 
 	[Fact]
